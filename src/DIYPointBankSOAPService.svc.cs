@@ -2695,7 +2695,7 @@ namespace DIYPointBankSOAP
                     stringWriter = new StringWriter();
                     serialObj.Serialize(stringWriter, objToSerialize, xmlNs);
                     strResult = stringWriter.ToString();
-                    strResult = strResult.Substring(41);
+                    strResult = strResult.Substring(strResult.IndexOf("?>") + 2).TrimStart('\r', '\n');
                 }
             }
             catch

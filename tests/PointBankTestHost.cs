@@ -5,6 +5,7 @@ using MarsFramework.Entities;
 using MySqlConnector;
 using Obvifen.MMS.Entities.Participant;
 using Obvifen.MMS.Entities.Performance;
+using Obvifen.MMS.Entities.PointsBank;
 using Xunit;
 
 // The stand-in point bank's accounts are shared state: one test at a time
@@ -62,6 +63,19 @@ WHERE s.PointBankName = 'DIYSample' AND t.PointBankName IN ('TestUnreachable', '
         public static ParticipantIdentity Account(string accountIdentifier = "1001", string accountPassword = "pw1001")
         {
             return new ParticipantIdentity { accountIdentifier = accountIdentifier, accountPassword = accountPassword };
+        }
+
+        public static RedeemPointsSearchOptions Redeem(long pointAmount, string currentOrderId, double supplementalCashAmount = 0)
+        {
+            return new RedeemPointsSearchOptions
+            {
+                participantIdentity = Account(),
+                redemptionDetails = new RedemptionDetails
+                {
+                    orderInformation = new OrderInformation { currentOrderId = currentOrderId, orderTotalAmount = 120 },
+                    redemptionInformation = new PointsInformation { pointAmount = pointAmount, supplementalCashAmount = supplementalCashAmount, invoiceId = "INV-" + currentOrderId }
+                }
+            };
         }
 
         /// <summary>
