@@ -2659,6 +2659,10 @@ namespace DIYPointBankSOAP
                             }
                         }
                     }
+                    else
+                    {
+                        strMaskedXml = message;
+                    }
                 }
             }
             catch

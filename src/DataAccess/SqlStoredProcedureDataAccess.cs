@@ -100,7 +100,7 @@ namespace DIYPointBankSOAP.DataAccess
                         {
                             PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
                             if (property != null && !reader.IsDBNull(i))
-                                property.SetValue(item, Convert.ChangeType(reader.GetValue(i), property.PropertyType));
+                                property.SetValue(item, Convert.ChangeType(reader.GetValue(i), Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType));
                         }
                         items.Add(item);
                     }
