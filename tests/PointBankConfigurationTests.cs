@@ -30,7 +30,6 @@ namespace DIYPointBankSOAP.Tests
         public class DIYPointBank
         {
             public int? DIYPointBankId { get; set; }
-            public string PointBankName { get; set; }
             public bool? CertificateRequired { get; set; }
         }
 
