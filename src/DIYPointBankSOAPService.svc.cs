@@ -2581,8 +2581,8 @@ namespace DIYPointBankSOAP
         {
             string sensitiveInfo = string.Empty,
                 _sensitiveNodeName = string.Empty,
-                pointBank = string.Empty,
-                Depth = string.Empty, nodeAction = string.Empty,
+                nodeNamespace = string.Empty,
+                depth = string.Empty, nodeAction = string.Empty,
                 strMaskedXml = string.Empty;
 
             string[] _sensitivenode = null;
@@ -2601,7 +2601,7 @@ namespace DIYPointBankSOAP
                     XmlReader xmlread = XmlReader.Create(new StringReader(message)); // Read the message in then xml readead variable
                     if (ConfigurationManager.AppSettings["SensitiveInfo"] != null)
                     {
-                        sensitiveInfo = ConfigurationManager.AppSettings["SensitiveInfo"].ToString();
+                        sensitiveInfo = ConfigurationManager.AppSettings["SensitiveInfo"];
                     }
                     if (!string.IsNullOrWhiteSpace(sensitiveInfo) && xmlread != null)
                     {
@@ -2620,19 +2620,19 @@ namespace DIYPointBankSOAP
 
                                     if (sensitiveValues != null && sensitiveValues.Length > 3)
                                     {
-                                        pointBank = sensitiveValues[0].ToString();
-                                        _sensitiveNodeName = sensitiveValues[1].ToString(); //if no Node Namespace then pass only Node name.
-                                        Depth = sensitiveValues[2].ToString();
-                                        nodeAction = sensitiveValues[3].ToString();
+                                        nodeNamespace = sensitiveValues[0];
+                                        _sensitiveNodeName = sensitiveValues[1]; //if no Node Namespace then pass only Node name.
+                                        depth = sensitiveValues[2];
+                                        nodeAction = sensitiveValues[3];
 
                                         #region Read Node based on the depth (like 5, 6, 7 etc.,)
-                                        if (Int32.TryParse((Depth), out int unitDepth))
+                                        if (Int32.TryParse(depth, out int unitDepth))
                                         {
                                             IEnumerable<XElement> sensitiveData;
 
-                                            if (!string.IsNullOrEmpty(pointBank))
+                                            if (!string.IsNullOrEmpty(nodeNamespace))
                                             {
-                                                xnm.AddNamespace("a", pointBank);
+                                                xnm.AddNamespace("a", nodeNamespace);
                                                 _sensitiveNodeName = _sensitiveNodeName.Replace("/", "/a:");
                                                 sensitiveData = xmlMessage.XPathSelectElements("//a:" + _sensitiveNodeName, xnm);
                                             }
