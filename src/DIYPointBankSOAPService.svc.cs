@@ -1231,9 +1231,9 @@ namespace DIYPointBankSOAP
                     bool isOrderIdValid = long.TryParse(searchOptions.redemptionDetails.orderInformation.currentOrderId, out numberOrderId);
                     if (!isOrderIdValid)
                     {
-                        Dictionary<String, String> previewFields = new Dictionary<String, String>();
-                        previewFields.Add("RequiredFieldName", "currentOrderId");
-                        oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, previewFields, true);
+                        Dictionary<String, String> pErrorFields = new Dictionary<String, String>();
+                        pErrorFields.Add("RequiredFieldName", "currentOrderId");
+                        oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, pErrorFields, true);
                         EventServiceHelper.MakeLogEntry("RedeemPoints - currentOrderId", marsEvent, AppDomain.CurrentDomain.FriendlyName, "Invalid data type for currentOrderId", Obvifen.MMS.Entities.Performance.Severity.ERROR);
                         return oServiceStatus;
                     }
@@ -1588,9 +1588,9 @@ namespace DIYPointBankSOAP
                         bool isOrderIdValid = long.TryParse(searchOptions.cancelDetails.cancelOrderInformation.currentOrderId, out numberOrderId);
                         if (!isOrderIdValid)
                         {
-                            Dictionary<String, String> previewFields = new Dictionary<String, String>();
-                            previewFields.Add("RequiredFieldName", "currentOrderId");
-                            oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, previewFields, true);
+                            Dictionary<String, String> pErrorFields = new Dictionary<String, String>();
+                            pErrorFields.Add("RequiredFieldName", "currentOrderId");
+                            oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, pErrorFields, true);
                             EventServiceHelper.MakeLogEntry("CancelPoints - currentOrderId", marsEvent, AppDomain.CurrentDomain.FriendlyName, "Invalid data type for currentOrderId", Obvifen.MMS.Entities.Performance.Severity.ERROR);
                             return oServiceStatus;
                         }
@@ -1601,9 +1601,9 @@ namespace DIYPointBankSOAP
                         bool isOrderIdValid = long.TryParse(searchOptions.cancelDetails.cancelOrderInformation.originalOrderId, out numberOrderId);
                         if (!isOrderIdValid)
                         {
-                            Dictionary<String, String> previewFields = new Dictionary<String, String>();
-                            previewFields.Add("RequiredFieldName", "originalOrderId");
-                            oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, previewFields, true);
+                            Dictionary<String, String> pErrorFields = new Dictionary<String, String>();
+                            pErrorFields.Add("RequiredFieldName", "originalOrderId");
+                            oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, pErrorFields, true);
                             EventServiceHelper.MakeLogEntry("CancelPoints - originalOrderId", marsEvent, AppDomain.CurrentDomain.FriendlyName, "Invalid data type for originalOrderId", Obvifen.MMS.Entities.Performance.Severity.ERROR);
                             return oServiceStatus;
                         }
@@ -1956,9 +1956,9 @@ namespace DIYPointBankSOAP
                         bool isOrderIdValid = long.TryParse(searchOptions.returnDetails.returnOrderInformation.currentOrderId, out numberOrderId);
                         if (!isOrderIdValid)
                         {
-                            Dictionary<String, String> previewFields = new Dictionary<String, String>();
-                            previewFields.Add("RequiredFieldName", "currentOrderId");
-                            oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, previewFields, true);
+                            Dictionary<String, String> pErrorFields = new Dictionary<String, String>();
+                            pErrorFields.Add("RequiredFieldName", "currentOrderId");
+                            oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, pErrorFields, true);
                             EventServiceHelper.MakeLogEntry("ReturnPoints - currentOrderId", marsEvent, AppDomain.CurrentDomain.FriendlyName, "Invalid data type for currentOrderId", Obvifen.MMS.Entities.Performance.Severity.ERROR);
                             return oServiceStatus;
                         }
@@ -1969,9 +1969,9 @@ namespace DIYPointBankSOAP
                         bool isOrderIdValid = long.TryParse(searchOptions.returnDetails.returnOrderInformation.originalOrderId, out numberOrderId);
                         if (!isOrderIdValid)
                         {
-                            Dictionary<String, String> previewFields = new Dictionary<String, String>();
-                            previewFields.Add("RequiredFieldName", "originalOrderId");
-                            oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, previewFields, true);
+                            Dictionary<String, String> pErrorFields = new Dictionary<String, String>();
+                            pErrorFields.Add("RequiredFieldName", "originalOrderId");
+                            oServiceStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, pErrorFields, true);
                             EventServiceHelper.MakeLogEntry("ReturnPoints - originalOrderId", marsEvent, AppDomain.CurrentDomain.FriendlyName, "Invalid data type for originalOrderId", Obvifen.MMS.Entities.Performance.Severity.ERROR);
                             return oServiceStatus;
                         }
